@@ -1,0 +1,13 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+namespace CodeMarkers
+{
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct | AttributeTargets.Enum | AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Event | AttributeTargets.Interface | AttributeTargets.Delegate)]
+	[ExcludeFromCodeCoverage]
+	internal sealed class MarkerAttribute : Attribute
+	{
+		public bool IsEnabled;
+		public bool IsOptional;
+	}
+}
