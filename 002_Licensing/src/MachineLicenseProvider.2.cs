@@ -51,13 +51,13 @@ namespace Licensing
                 }
                 // This check and the next compare against types resolved from metadata handles
                 // rather than typeof.
-                if (attributeType == Type.GetTypeFromHandle(Metadata.MetadataResolver.ResolveTypeHandle(16777641)))
+                if (attributeType == Type.GetTypeFromHandle(Reflection.Metadata.TokenResolver.GetRuntimeType(16777641)))
                 {
                     // Two lookup strings are removed from the version text before it is returned.
                     System.Version version = assembly.GetName().Version;
                     return version.ToString().Replace(CryptoHelpers.LookupString(1552), "").Replace(CryptoHelpers.LookupString(1560), "");
                 }
-                if (attributeType == Type.GetTypeFromHandle(Metadata.MetadataResolver.ResolveTypeHandle(16777284)))
+                if (attributeType == Type.GetTypeFromHandle(Reflection.Metadata.TokenResolver.GetRuntimeType(16777284)))
                 {
                     // Returns the simple assembly name, without version or culture.
                     return assembly.GetName().Name;
@@ -460,7 +460,7 @@ namespace Licensing
                 System.Threading.Monitor.Enter(obj, ref taken);
                 if (useCached && cachedTertiaryKey != null && cachedTertiaryKey.Length >= 29)
                 {
-                    MachineLicenseProvider.FormatLicenseKeySegments(cachedTertiaryKey, includeDisk, includeMac, includeCpu, includeDevice, includeBoard, includeBios);
+                    return MachineLicenseProvider.FormatLicenseKeySegments(cachedTertiaryKey, includeDisk, includeMac, includeCpu, includeDevice, includeBoard, includeBios);
                 }
                 string text = "";
                 if (includeBoard)

@@ -258,7 +258,7 @@ namespace Licensing
 			return num;
 		}
 
-		private static string GetDiskSerial()
+		internal static string GetDiskSerial()
 		{
 			if (!diskSerialResolved)
 			{
@@ -332,7 +332,7 @@ namespace Licensing
 			return cachedDiskSerial;
 		}
 
-		private static string GetCpuInfo()
+		internal static string GetCpuInfo()
 		{
 			if (!cpuIdResolved)
 			{
@@ -353,7 +353,7 @@ namespace Licensing
 			return cachedCpuId;
 		}
 
-		private static string GetAdapterMacAddress()
+		internal static string GetAdapterMacAddress()
 		{
 			if (!adapterMacResolved)
 			{
@@ -407,7 +407,7 @@ namespace Licensing
 			return false;
 		}
 
-		private static string GetPrimaryMacAddress()
+		internal static string GetPrimaryMacAddress()
 		{
 			if (!primaryMacResolved)
 			{

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
+using bu;
 
 
 namespace Licensing
@@ -21,7 +22,7 @@ namespace Licensing
 					{
 						if (MachineLicenseProvider.KeyHolder.CachedConfig == null)
 						{
-							BinaryReader binaryReader = new BinaryReader(Type.GetTypeFromHandle(Metadata.MetadataResolver.ResolveTypeHandle(33554587)).Assembly.GetManifestResourceStream(CryptoHelpers.GetString(6606)));
+							BinaryReader binaryReader = new BinaryReader(Type.GetTypeFromHandle(Reflection.Metadata.TokenResolver.GetRuntimeType(33554587)).Assembly.GetManifestResourceStream(CryptoHelpers.GetString(6606)));
 							binaryReader.BaseStream.Position = 0L;
 							byte[] array = binaryReader.ReadBytes((int)binaryReader.BaseStream.Length);
 							// Replace with the real 256-bit decryption key and initialization vector.

@@ -13,6 +13,9 @@ using System.Threading;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml.Serialization;
+using ActivateCompletedEventHandler = App.Licensing.ActivateCompletedHandler;
+using LicenseStatus = App.Licensing.LicenseActions.LicenseAction;
+using ResourceLocation = App.Licensing.LicenseLocation.LocationKind;
 
 namespace Licensing
 {
@@ -532,10 +535,10 @@ namespace Licensing
             {
                 lock (syncRoot)
                 {
-                    if (!handled && MachineLicenseProvider.axj)
+                    if (!handled && MachineLicenseProvider.ExpiryPending)
                     {
                         handled = true;
-                        MachineLicenseProvider.azm(true);
+                        MachineLicenseProvider.EndLicense(true);
                         StopTimer();
                     }
                 }
@@ -571,13 +574,13 @@ namespace Licensing
                     string message = keyHolder.FallbackHost;
                     if (keyHolder.EncryptStorage)
                     {
-                        if (MachineLicenseProvider.axm)
+                        if (MachineLicenseProvider.RestartOnExit)
                         {
-                            TimerCallbackHost.RestartTimer = new System.Threading.Timer(new TimerCallback(new TimerCallbackHost().OnRestartTimerElapsed), null, MachineLicenseProvider.axn, 30000);
+                            TimerCallbackHost.RestartTimer = new System.Threading.Timer(new TimerCallback(new TimerCallbackHost().OnRestartTimerElapsed), null, MachineLicenseProvider.RestartDelay, 30000);
                         }
                         try
                         {
-                            MachineLicenseProvider.bad(Process.GetCurrentProcess().MainWindowHandle, false);
+                            MachineLicenseProvider.EnableWindow(Process.GetCurrentProcess().MainWindowHandle, false);
                         }
                         catch
                         {
@@ -585,12 +588,12 @@ namespace Licensing
                     }
                     MachineLicenseProvider.ShowMessage(message);
                 }
-                LicenseHost.LicenseHost.skLlbEapTx();
+                LicenseHost.Shutdown();
                 if (keyHolder.EncryptStorage)
                 {
                     try
                     {
-                        MachineLicenseProvider.bag(MachineLicenseProvider.bah(), 1);
+                        MachineLicenseProvider.TerminateProcess(MachineLicenseProvider.GetCurrentProcessHandle(), 1);
                     }
                     catch
                     {
@@ -659,7 +662,7 @@ namespace Licensing
                             answer = output.ToArray();
                             crypto.Close();
                         }
-                        if (answer != null && answer.Length == 8 && MachineLicenseProvider.azf(answer, challenge, 0, 0, 8))
+                        if (answer != null && answer.Length == 8 && MachineLicenseProvider.CompareBytes(answer, challenge, 0, 0, 8))
                         {
                             lastContact = DateTime.Now;
                         }
@@ -674,23 +677,23 @@ namespace Licensing
             {
                 if ((DateTime.Now - lastContact).TotalSeconds > timeoutSeconds)
                 {
-                    if (LicenseHost.LicenseHost.gg0lVRSt4l().axFl1OCbKo)
+                    if (LicenseHost.GetInstance().IsDeferred)
                     {
-                        LicenseHost.LicenseHost.gg0lVRSt4l().bBblPBRpp2 = LicenseState.LicenseStatus.SessionExpired;
+                        LicenseHost.GetInstance().PendingAction = LicenseStatus.SessionExpired;
                     }
                     else
                     {
-                        if (LicenseHost.LicenseHost.gg0lVRSt4l().eEye0r4hy5() == App.Licensing.Resources.ResourceLocation.Disk)
+                        if (LicenseHost.GetInstance().GetStorageLocation() == ResourceLocation.Disk)
                         {
-                            LicenseHost.LicenseHost.gg0lVRSt4l().xV8ePCZKqr(LicenseState.LicenseStatus.SessionExpired);
+                            LicenseHost.GetInstance().SaveStatusToDisk(LicenseStatus.SessionExpired);
                         }
-                        if (LicenseHost.LicenseHost.gg0lVRSt4l().eEye0r4hy5() == App.Licensing.Resources.ResourceLocation.ExternalAssembly)
+                        if (LicenseHost.GetInstance().GetStorageLocation() == ResourceLocation.ExternalAssembly)
                         {
-                            LicenseHost.LicenseHost.gg0lVRSt4l().cnteN7FqnZ(LicenseState.LicenseStatus.SessionExpired);
+                            LicenseHost.GetInstance().SaveStatusToAssembly(LicenseStatus.SessionExpired);
                         }
                     }
                     StopHeartbeat();
-                    LicenseHost.LicenseHost.ut8loxCaDQ();
+                    LicenseHost.NotifyConnectionLost();
                     HeartbeatFailed(settings);
                     return;
                 }
@@ -724,7 +727,7 @@ namespace Licensing
                             answer = output.ToArray();
                             crypto.Close();
                         }
-                        if (answer != null && answer.Length == 8 && MachineLicenseProvider.azf(answer, challenge, 0, 0, 8))
+                        if (answer != null && answer.Length == 8 && MachineLicenseProvider.CompareBytes(answer, challenge, 0, 0, 8))
                         {
                             lastContact = DateTime.Now;
                         }

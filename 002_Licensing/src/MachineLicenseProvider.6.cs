@@ -8,7 +8,11 @@ using System.Security.Cryptography;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Threading;
+using bu;
 using App.Licensing.Resources;
+using UsageCounters = App.Licensing.EncryptedLicenseProvider.LicenseData;
+using LicenseStatus = App.Licensing.LicenseActions.LicenseAction;
+using ResourceLocation = App.Licensing.LicenseLocation.LocationKind;
 
 namespace Licensing
 {
@@ -671,9 +675,9 @@ namespace Licensing
 				licenseId = id;
 				payload = data;
 				installationId = installation;
-				ulifDFU6D = timeoutSeconds;
+				timeoutSeconds = timeoutSeconds;
 				deviceName = device;
-				oBokinM3Q = option;
+				intervalSeconds = option;
 				settings = keyHolder;
 				channel = serviceChannel;
 				// The lease timeout is counted from construction until the first acknowledged
@@ -756,9 +760,9 @@ namespace Licensing
 					try
 					{
 						ChannelFactory<IPayloadTransformService> newFactory = new ChannelFactory<IPayloadTransformService>(TcpBinding, new EndpointAddress(new Uri(ServiceUrl)));
-						if (X768FsogW != null)
+						if (Credentials != null)
 						{
-							newFactory.Credentials.Windows.ClientCredential = X768FsogW;
+							newFactory.Credentials.Windows.ClientCredential = Credentials;
 						}
 						channelFactory = newFactory;
 						channel = channelFactory.CreateChannel();
@@ -892,10 +896,10 @@ namespace Licensing
 						}
 					}
 				}
-				// The lease is lost only when strictly more than ulifDFU6D seconds have passed
+				// The lease is lost only when strictly more than timeoutSeconds seconds have passed
 				// since the last acknowledged reply. That value is set from timeoutSeconds in the
 				// constructor.
-				if (!((DateTime.Now - lastAckTime).TotalSeconds > ulifDFU6D))
+				if (!((DateTime.Now - lastAckTime).TotalSeconds > timeoutSeconds))
 				{
 					return;
 				}
@@ -903,7 +907,7 @@ namespace Licensing
 				// being persisted.
 				if (LicenseHost.GetInstance().IsDeferred)
 				{
-					LicenseHost.GetInstance().PendingStatus = LicenseStatus.ConnectionLost;
+					LicenseHost.GetInstance().PendingAction = LicenseStatus.ConnectionLost;
 				}
 				else
 				{

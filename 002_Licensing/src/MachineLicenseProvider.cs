@@ -9,6 +9,8 @@ using System.Text;
 using System.Collections.Generic;
 using System.Web.Services;
 using System.Web.Services.Protocols;
+using bu;
+using UsageCounters = App.Licensing.EncryptedLicenseProvider.LicenseData;
 
 ///////////LicenseHelper///////////
 namespace Licensing
@@ -23,7 +25,7 @@ namespace Licensing
 		/// block, so a failure in one never stops the rest. A null or empty overrideKey keeps
 		/// cachedLicenseKey.
 		/// </summary>
-		internal static void StoreLicense(ref MachineLicenseProvider.UsageCounters counters, System.Type ownerType, bool writeResolvedKey, string overrideKey)
+		internal static void StoreLicense(ref UsageCounters counters, System.Type ownerType, bool writeResolvedKey, string overrideKey)
 		{
 			string licenseKey = cachedLicenseKey;
 			if (((overrideKey != null) && (overrideKey.Length > 0)))

@@ -20,7 +20,7 @@ namespace App.Licensing {
             ManagementObjectCollection instances = managementClass.GetInstances();
             return instances;
         }
-        static string GetSystemId() {
+        internal static string GetSystemId() {
             if (!systemIdLoaded) {
                 try {
                     // The flag is set before the query, so if it throws the empty value is cached
@@ -100,7 +100,7 @@ namespace App.Licensing {
             if (knownKeys.Contains(key)) return true;
             return false;
         }
-        static string GetAdapterName() {
+        internal static string GetAdapterName() {
             if (adapterNameLoaded) {
                 return cachedAdapterName;
             }
@@ -172,7 +172,7 @@ namespace App.Licensing {
             if (found) return cachedAdapterName;
             return "";
         }
-        static string GetDeviceName() {
+        internal static string GetDeviceName() {
             if (!deviceNameLoaded) {
                 deviceNameLoaded = true;
                 try {
@@ -248,8 +248,8 @@ namespace App.Licensing {
 
                     // Only as many address bytes as the record's length field gives are formatted,
                     // and each byte is appended in order.
-                    for (int i = 0; i < (long)info.P58NinhNYc; ++i) {
-                        address += info.qSRNIqESt1[i].ToString(CryptoHelper.ayg(1578));
+                    for (int i = 0; i < (long)info.AddressLength; ++i) {
+                        address += info.Address[i].ToString(CryptoHelper.ayg(1578));
                     }
 
                     Marshal.FreeHGlobal(buffer);
@@ -339,6 +339,11 @@ namespace App.Licensing {
             internal string company = "";
             internal string email = "";
             private string serializedBuffer = "";
+            // 002's names for the same fields: last check, used days, last day counted, run count.
+            internal DateTime IssuedAt { get => issued; set => issued = value; }
+            internal int Build { get => version; set => version = value; }
+            internal DateTime CheckedAt { get => expires; set => expires = value; }
+            internal int VersionMinor { get => productCount; set => productCount = value; }
             internal bool Deserialize(string data, byte[] key, byte[] iv) {
                 // Errors in Base64 decoding and decryption (for instance a wrong key or IV failing
                 // the padding check) happen before the try, so they propagate instead of returning
@@ -653,7 +658,7 @@ namespace App.Licensing {
                     return false;
                 }
             }
-            static byte[] ReadChunk(ref int offset, byte[] data) {
+            internal static byte[] ReadChunk(ref int offset, byte[] data) {
                 // A chunk is one length byte followed by that many bytes, so a chunk holds at most
                 // 255 bytes. For example, with data[offset] = 3 the bytes at offset+1 to offset+3
                 // are copied and offset advances by 4. A length that runs past the end of data

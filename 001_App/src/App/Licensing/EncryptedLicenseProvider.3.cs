@@ -176,7 +176,7 @@ namespace App.Licensing
 							Flag11 = ParseBool(parts[i * 2 + 1]);
 							continue;
 						case 12:
-							bit = ParseBool(parts[i * 2 + 1]);
+							Flag12 = ParseBool(parts[i * 2 + 1]);
 							continue;
 						case 13:
 							Flag13 = ParseBool(parts[i * 2 + 1]);
@@ -609,10 +609,10 @@ namespace App.Licensing
 			{
 				lock (syncRoot)
 				{
-					if (!expiryHandled && bbb)
+					if (!expiryHandled && ExpiryPending)
 					{
 						expiryHandled = true;
-						bde(true);
+						EndLicense(true);
 						StopTimer();
 					}
 				}
@@ -657,13 +657,13 @@ namespace App.Licensing
 					string noticeText = c.NoticeText;
 					if (c.ShowExpiryNotice)
 					{
-						if (bbe)
+						if (RestartEnabled)
 						{
-							RestartTimer.RestartTimer2 = new Timer(new RestartTimer().OnRestartTick, null, bbf, 30000);
+							RestartTimer.RestartTimer2 = new Timer(new RestartTimer().OnRestartTick, null, RestartDelay, 30000);
 						}
 						try
 						{
-							bdv(Process.GetCurrentProcess().MainWindowHandle, false);
+							SetWindowEnabled(Process.GetCurrentProcess().MainWindowHandle, false);
 						}
 						catch
 						{
@@ -671,12 +671,12 @@ namespace App.Licensing
 					}
 					ShowMessage(noticeText);
 				}
-				HostContext.bsDJttASJ6HZGpR0qY.aZP827AmbE();
+				HostContext.Manager.Shutdown();
 				if (c.ShowExpiryNotice)
 				{
 					try
 					{
-						bdy(bdz(), 1);
+						TerminateProcess(GetCurrentProcessHandle(), 1);
 					}
 					catch
 					{
@@ -741,7 +741,7 @@ namespace App.Licensing
 						array5 = memoryStream.ToArray();
 						memoryStream.Close();
 						cryptoStream.Close();
-						if (array5 != null && array5.Length == 8 && bcx(array5, array2, 0, 0, 8))
+						if (array5 != null && array5.Length == 8 && BytesEqual(array5, array2, 0, 0, 8))
 						{
 							lastValidated = DateTime.Now;
 						}
@@ -756,23 +756,23 @@ namespace App.Licensing
 			{
 				if ((DateTime.Now - lastValidated).TotalSeconds > (double)checkIntervalSeconds)
 				{
-					if (HostContext.bsDJttASJ6HZGpR0qY.dyn8rcxICD().Psc83DUwS1)
+					if (HostContext.Manager.GetLicenseState().IsDeferred)
 					{
-						HostContext.bsDJttASJ6HZGpR0qY.dyn8rcxICD().rxI8Lao4mf = LicenseActions.LicenseAction.sPM3DpaoXZ;
+						HostContext.Manager.GetLicenseState().PendingAction = LicenseActions.LicenseAction.ConnectionLost;
 					}
 					else
 					{
-						if (HostContext.bsDJttASJ6HZGpR0qY.dyn8rcxICD().EsiuOPtaiv() == LicenseLocation.LocationKind.HDD)
+						if (HostContext.Manager.GetLicenseState().GetLocation() == LicenseLocation.LocationKind.HDD)
 						{
-							HostContext.bsDJttASJ6HZGpR0qY.dyn8rcxICD().KbJuL8gC17(LicenseActions.LicenseAction.sPM3DpaoXZ);
+							HostContext.Manager.GetLicenseState().ApplyToDisk(LicenseActions.LicenseAction.ConnectionLost);
 						}
-						if (HostContext.bsDJttASJ6HZGpR0qY.dyn8rcxICD().EsiuOPtaiv() == LicenseLocation.LocationKind.ExternalAssembly)
+						if (HostContext.Manager.GetLicenseState().GetLocation() == LicenseLocation.LocationKind.ExternalAssembly)
 						{
-							HostContext.bsDJttASJ6HZGpR0qY.dyn8rcxICD().nuZuPXSUVC(LicenseActions.LicenseAction.sPM3DpaoXZ);
+							HostContext.Manager.GetLicenseState().ApplyToAssembly(LicenseActions.LicenseAction.ConnectionLost);
 						}
 					}
 					StopCheckTimer();
-					HostContext.bsDJttASJ6HZGpR0qY.xv08H2LEpO();
+					HostContext.Manager.NotifyStateChanged();
 					HandleExpiry(licenseData);
 					return;
 				}
@@ -803,7 +803,7 @@ namespace App.Licensing
 						array5 = memoryStream.ToArray();
 						memoryStream.Close();
 						cryptoStream.Close();
-						if (array5 != null && array5.Length == 8 && bcx(array5, array2, 0, 0, 8))
+						if (array5 != null && array5.Length == 8 && BytesEqual(array5, array2, 0, 0, 8))
 						{
 							lastValidated = DateTime.Now;
 						}

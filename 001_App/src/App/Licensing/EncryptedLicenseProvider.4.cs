@@ -17,9 +17,9 @@ namespace App.Licensing {
 				Dictionary<string,LicenseSession> syncRoot = default(Dictionary<string,LicenseSession>);
 				try {
 					// The lock is released only if Enter actually took it.
-					Monitor.Enter(syncRoot = ntyaSURm1,ref lockTaken);
-					if (ntyaSURm1.ContainsKey(id))
-						ntyaSURm1[id].StopHeartbeat();
+					Monitor.Enter(syncRoot = sessions,ref lockTaken);
+					if (sessions.ContainsKey(id))
+						sessions[id].StopHeartbeat();
 				} finally {
 					if (lockTaken)
 						Monitor.Exit(syncRoot);
@@ -27,19 +27,19 @@ namespace App.Licensing {
 			}
 
 			static internal int SessionCount() {
-				return ntyaSURm1.Count;
+				return sessions.Count;
 			}
 
 			static internal void CloseAll() {
 				bool lockTaken = false;
 				Dictionary<string,LicenseSession> syncRoot = default(Dictionary<string,LicenseSession>);
 				try {
-					Monitor.Enter(syncRoot = ntyaSURm1,ref lockTaken);
+					Monitor.Enter(syncRoot = sessions,ref lockTaken);
 					// Channels are closed before the table is cleared. ClearSessions clears
 					// without closing them.
-					foreach(KeyValuePair<string,LicenseSession> entry in ntyaSURm1)
+					foreach(KeyValuePair<string,LicenseSession> entry in sessions)
 						entry.Value.CloseChannel();
-					ntyaSURm1.Clear();
+					sessions.Clear();
 				} finally {
 					if (lockTaken)
 						Monitor.Exit(syncRoot);
@@ -50,12 +50,12 @@ namespace App.Licensing {
 				bool lockTaken = false;
 				Dictionary<string,LicenseSession> syncRoot = default(Dictionary<string,LicenseSession>);
 				try {
-					Monitor.Enter(syncRoot = ntyaSURm1,ref lockTaken);
-					if (ntyaSURm1.ContainsKey(id)) {
+					Monitor.Enter(syncRoot = sessions,ref lockTaken);
+					if (sessions.ContainsKey(id)) {
 						// The channel is closed before removal, so no open channel is left
 						// unreferenced.
-						ntyaSURm1[id].CloseChannel();
-						ntyaSURm1.Remove(id);
+						sessions[id].CloseChannel();
+						sessions.Remove(id);
 					}
 				} finally {
 					if (lockTaken)
@@ -67,8 +67,8 @@ namespace App.Licensing {
 				bool lockTaken = false;
 				Dictionary<string,LicenseSession> syncRoot = default(Dictionary<string,LicenseSession>);
 				try {
-					Monitor.Enter(syncRoot = ntyaSURm1,ref lockTaken);
-					ntyaSURm1.Clear();
+					Monitor.Enter(syncRoot = sessions,ref lockTaken);
+					sessions.Clear();
 				} finally {
 					if (lockTaken)
 						Monitor.Exit(syncRoot);
@@ -76,11 +76,11 @@ namespace App.Licensing {
 			}
 
 			static internal void AddSession(string id,LicenseSession session) {
-				ntyaSURm1.Add(id,session);
+				sessions.Add(id,session);
 			}
 
 			static LicenseSession() {
-				ntyaSURm1 = new Dictionary<string,LicenseSession>();
+				sessions = new Dictionary<string,LicenseSession>();
 			}
 
 			public LicenseSession(ulong id,byte[] key,Guid installation,int interval,string client,int grace,LicenseLoader loader,ILicenseService service,ChannelFactory<ILicenseService> factory) {
@@ -160,8 +160,8 @@ namespace App.Licensing {
 				bool lockTaken = false;
 				Dictionary<string,LicenseSession> syncRoot = default(Dictionary<string,LicenseSession>);
 				try {
-					Monitor.Enter(syncRoot = ntyaSURm1,ref lockTaken);
-					foreach(KeyValuePair<string,LicenseSession> entry in ntyaSURm1)
+					Monitor.Enter(syncRoot = sessions,ref lockTaken);
+					foreach(KeyValuePair<string,LicenseSession> entry in sessions)
 						entry.Value.SendHeartbeat(state);
 				} finally {
 					if (lockTaken)
@@ -173,9 +173,9 @@ namespace App.Licensing {
 				bool lockTaken = false;
 				Dictionary<string,LicenseSession> syncRoot = default(Dictionary<string,LicenseSession>);
 				try {
-					Monitor.Enter(syncRoot = ntyaSURm1,ref lockTaken);
-					if (ntyaSURm1.ContainsKey(id))
-						ntyaSURm1[id].SendHeartbeat(state);
+					Monitor.Enter(syncRoot = sessions,ref lockTaken);
+					if (sessions.ContainsKey(id))
+						sessions[id].SendHeartbeat(state);
 				} finally {
 					if (lockTaken)
 						Monitor.Exit(syncRoot);
@@ -210,7 +210,7 @@ namespace App.Licensing {
 						byte[] response = channel.Ping(request);
 						if (response != null && response.Length >= 8) {
 							byte[] reply = response;
-							if (LicenseLoader.ValidateLicense(reply)) {
+							if (global::Licensing.MachineLicenseProvider.KeyHolder.TryVerifyLicense(reply)) {
 								MemoryStream stream = new MemoryStream(reply);
 								BinaryReader reader = new BinaryReader(stream);
 								stream.Position = 0;
@@ -253,7 +253,7 @@ namespace App.Licensing {
 					StopHeartbeat();
 					HostContext.Manager.RemoveSession(ClientId);
 					HostContext.Manager.NotifyStateChanged();
-					OnSessionExpired(licenseData);
+					OnExpired(licenseData);
 				}
 			}
 		}

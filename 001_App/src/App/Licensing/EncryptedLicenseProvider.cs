@@ -524,7 +524,7 @@ namespace App.Licensing
                 Monitor.Enter(obj, ref lockTaken);
                 if (useCached && EncryptedLicenseProvider.FallbackKey != null && EncryptedLicenseProvider.FallbackKey.Length >= 29)
                 {
-                       FormatKeyParts(EncryptedLicenseProvider.FallbackKey, useSerial, useMac, useProcessor, useDevice, useSystemId, useBios);
+                    return FormatKeyParts(EncryptedLicenseProvider.FallbackKey, useSerial, useMac, useProcessor, useDevice, useSystemId, useBios);
                 }
                 key = "";
                 if (useSystemId)
