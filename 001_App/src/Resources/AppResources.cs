@@ -5,7 +5,7 @@ using System.Resources;
 namespace Resources {
 [DebuggerNonUserCode]
 [GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
-internal class AppResources
+internal partial class AppResources
 {
   private static ResourceManager resourceMan;
   private static System.Globalization.CultureInfo resourceCulture;
@@ -21,7 +21,7 @@ internal class AppResources
     {
       if (resourceMan != null)
         return resourceMan;
-      resourceMan = new ResourceManager("", typeof (AppResources).Assembly);
+      resourceMan = new ResourceManager("Resources.AppResources", typeof (AppResources).Assembly);
       return resourceMan;
     }
   }

@@ -23,6 +23,10 @@ namespace SelectionForms
 		private Button btnSubscriptionExpired;
 		private Button btnSaas;
 		private Button btnSaasExpired;
+		public LicenseTypeForm()
+		{
+			InitializeComponent();
+		}
 		public EditionId GetSelectedEdition()
 		{
 			return selectedEdition;
@@ -180,6 +184,7 @@ namespace SelectionForms
 			this.rbEnt.Checked = true;
 			this.rbEnt.Location = new Point(8,8);
 			this.rbEnt.Margin = new Padding(8);
+			this.rbEnt.Text = "Enterprise";
 			this.rbEnt.Name = "rbEnt";
 			this.rbEnt.Size = new Size(41,17);
 			this.rbEnt.TabIndex = 7;
@@ -191,6 +196,7 @@ namespace SelectionForms
 			this.rbPro.AutoSize = true;
 			this.rbPro.Location = new Point(65,8);
 			this.rbPro.Margin = new Padding(8);
+			this.rbPro.Text = "Professional";
 			this.rbPro.Name = "rbPro";
 			this.rbPro.Size = new Size(41,17);
 			this.rbPro.TabIndex = 7;
@@ -202,6 +208,7 @@ namespace SelectionForms
 			this.rbStd.AutoSize = true;
 			this.rbStd.Location = new Point(122,8);
 			this.rbStd.Margin = new Padding(8);
+			this.rbStd.Text = "Standard";
 			this.rbStd.Name = "rbStd";
 			this.rbStd.Size = new Size(41,17);
 			this.rbStd.TabIndex = 7;
@@ -223,6 +230,7 @@ namespace SelectionForms
 			// 
 			this.btnLicensed.Location = new Point(8,121);
 			this.btnLicensed.Margin = new Padding(8);
+			this.btnLicensed.Text = "Licensed";
 			this.btnLicensed.Name = "btnLicensed";
 			this.btnLicensed.Size = new Size(112,28);
 			this.btnLicensed.TabIndex = 2;
@@ -233,6 +241,7 @@ namespace SelectionForms
 			// 
 			this.btnTrial.Location = new Point(8,77);
 			this.btnTrial.Margin = new Padding(8);
+			this.btnTrial.Text = "Trial";
 			this.btnTrial.Name = "btnTrial";
 			this.btnTrial.Size = new Size(112,28);
 			this.btnTrial.TabIndex = 2;
@@ -243,6 +252,7 @@ namespace SelectionForms
 			// 
 			this.btnTrialExpired.Location = new Point(136,77);
 			this.btnTrialExpired.Margin = new Padding(8);
+			this.btnTrialExpired.Text = "Trial Expired";
 			this.btnTrialExpired.Name = "btnTrialExpired";
 			this.btnTrialExpired.Size = new Size(112,28);
 			this.btnTrialExpired.TabIndex = 2;
@@ -253,6 +263,7 @@ namespace SelectionForms
 			// 
 			this.btnUnlimited.Location = new Point(8,165);
 			this.btnUnlimited.Margin = new Padding(8);
+			this.btnUnlimited.Text = "Unlimited";
 			this.btnUnlimited.Name = "btnUnlimited";
 			this.btnUnlimited.Size = new Size(112,28);
 			this.btnUnlimited.TabIndex = 2;
@@ -263,6 +274,7 @@ namespace SelectionForms
 			// 
 			this.btnSubscriptionExpired.Location = new Point(136,165);
 			this.btnSubscriptionExpired.Margin = new Padding(8);
+			this.btnSubscriptionExpired.Text = "Subscription Expired";
 			this.btnSubscriptionExpired.Name = "btnSubscriptionExpired";
 			this.btnSubscriptionExpired.Size = new Size(129,28);
 			this.btnSubscriptionExpired.TabIndex = 2;
@@ -272,6 +284,7 @@ namespace SelectionForms
 			// btnSaas
 			// 
 			this.btnSaas.Margin = new Padding(8);
+			this.btnSaas.Text = "SaaS";
 			this.btnSaas.Name = "btnSaas";
 			this.btnSaas.Size = new Size(112,28);
 			this.btnSaas.TabIndex = 6;
@@ -281,6 +294,7 @@ namespace SelectionForms
 			// btnSaasExpired
 			// 
 			this.btnSaasExpired.Margin = new Padding(8);
+			this.btnSaasExpired.Text = "SaaS Expired";
 			this.btnSaasExpired.Name = "btnSaas";
 			this.btnSaasExpired.Size = new Size(129,28);
 			this.btnSaasExpired.TabIndex = 7;

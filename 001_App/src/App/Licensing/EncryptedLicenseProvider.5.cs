@@ -31,7 +31,7 @@ namespace App.Licensing
 				|| (loader.Flag13 && loader.Text15 != BuildKey(loader.Flag05, loader.Flag06, loader.Flag07, loader.Flag08, loader.Flag09, loader.Flag10)))
 			{
 				if (allowExceptions)
-					throw new LicenseException(type, instance);
+					throw new LicenseException(type);
 				return null;
 			}
 			HostContext.LicenseState state = HostContext.Manager.GetLicenseState();
