@@ -39,19 +39,19 @@ namespace Licensing
 
 		internal static string resolvedKey;
 
-		private static string cachedDiskSerial;
+		private static string cachedDiskSerial = "";
 
 		private static bool diskSerialResolved;
 
-		private static string cachedCpuId;
+		private static string cachedCpuId = "";
 
 		private static bool cpuIdResolved;
 
-		private static string cachedAdapterMac;
+		private static string cachedAdapterMac = "";
 
 		private static bool adapterMacResolved;
 
-		private static string cachedPrimaryMac;
+		private static string cachedPrimaryMac = "";
 
 		private static bool primaryMacResolved;
 

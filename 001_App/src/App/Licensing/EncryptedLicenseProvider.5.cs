@@ -18,10 +18,11 @@ namespace App.Licensing
 		public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions)
 		{
 			LicenseLoader loader = new LicenseLoader();
-			string directory = Path.GetDirectoryName(GetAssemblyPath());
+			string directory = null;
 			byte[] bytes = null;
 			try
 			{
+				directory = Path.GetDirectoryName(GetAssemblyPath());
 				bytes = File.ReadAllBytes(Path.Combine(directory, GetDefaultValue()));
 			}
 			catch
