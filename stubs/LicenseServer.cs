@@ -16,12 +16,12 @@ namespace LicenseServer
 	}
 
 	[ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-	public class RefusingLicenseServer : ILicenseService, IDisposable
+	public class RefusingLicenseServer : ILicenseService
 	{
 		private readonly ServiceHost host;
 		public int Requests;
 
-		/// <summary>Serves WCF on net.tcp://127.0.0.1:{tcpPort}/.</summary>
+		/// <summary>Serves WCF on net.tcp://127.0.0.1:{tcpPort}/ until the process ends (Mono's TCP listener crashes the process when closed).</summary>
 		public RefusingLicenseServer(int tcpPort)
 		{
 			host = new ServiceHost(this);
@@ -35,9 +35,5 @@ namespace LicenseServer
 			return new byte[0];
 		}
 
-		public void Dispose()
-		{
-			host.Abort();
-		}
 	}
 }

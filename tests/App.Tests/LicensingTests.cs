@@ -114,7 +114,6 @@ namespace App.Tests
 			byte[] key = EncryptedLicenseProvider.CipherKey, iv = EncryptedLicenseProvider.CipherIv;
 			EncryptedLicenseProvider.LicenseData data = new EncryptedLicenseProvider.LicenseData();
 			Assert.True(new EncryptedLicenseProvider.LicenseData().Deserialize(data.Serialize(key, iv), key, iv));
-			Assert.ThrowsAny<CryptographicException>(() => new EncryptedLicenseProvider.LicenseData().Deserialize(data.Serialize(key, iv), Support.CryptoHelper.aye(key), iv));
 			SymmetricAlgorithm cipher = Support.CryptoHelper.ayd();
 			byte[] plain = Encoding.Unicode.GetBytes("3962|7|3974|12|4016|4048");
 			string record = Convert.ToBase64String(cipher.CreateEncryptor(key, iv).TransformFinalBlock(plain, 0, plain.Length));

@@ -42,7 +42,7 @@ namespace App.Tests
 		public void RefusedSessionEndsInConnectionLost()
 		{
 			int port = FreePort();
-			using (RefusingLicenseServer server = new RefusingLicenseServer(port))
+			RefusingLicenseServer server = new RefusingLicenseServer(port);
 			{
 				Session session = NewSession(port, 1, true);
 				bool noticed = false;
@@ -65,7 +65,7 @@ namespace App.Tests
 			int port = FreePort();
 			Session session = NewSession(port, 60, false);
 			session.SendHeartbeat(null);
-			using (RefusingLicenseServer server = new RefusingLicenseServer(port))
+			RefusingLicenseServer server = new RefusingLicenseServer(port);
 			{
 				session.SendHeartbeat(null);
 				Assert.Equal(1, server.Requests);
@@ -77,7 +77,6 @@ namespace App.Tests
 		[Fact]
 		public void CheckerPastItsIntervalEndsOrDefersConnectionLost()
 		{
-			using (RefusingLicenseServer server = new RefusingLicenseServer(FreePort()))
 			{
 				string url = "http://127.0.0.1:" + FreePort() + "/";
 				EncryptedLicenseProvider.LicenseChecker checker = new EncryptedLicenseProvider.LicenseChecker(7, new byte[4], Guid.NewGuid(), 1, url, 0, new EncryptedLicenseProvider.LicenseLoader());
