@@ -675,7 +675,7 @@ namespace Licensing
 				licenseId = id;
 				payload = data;
 				installationId = installation;
-				timeoutSeconds = timeoutSeconds;
+				this.timeoutSeconds = timeoutSeconds;
 				deviceName = device;
 				intervalSeconds = option;
 				settings = keyHolder;

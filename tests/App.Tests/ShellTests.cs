@@ -28,6 +28,9 @@ namespace App.Tests
 			DbForgeShell.RunMessageLoop = false;
 			StudioInitParameters parameters = new StudioInitParameters(new MySqlProductInfo());
 			parameters.MainFormCaption = parameters.ApplicationName;
+			parameters.SplashLogo = Resources.AppResources.SplashLogo;
+			parameters.DefaultLayoutResourceAssembly = typeof(Devart.DbForge.Studio.Startup).Assembly;
+			parameters.DefaultLayoutResourceName = "DefaultLayout.xml";
 			CompareShellApp shell = new CompareShellApp(parameters);
 			shell.Start();
 			return shell;
