@@ -158,7 +158,7 @@ namespace App.Tests
 		public void ProductInfoGivesArtIconAndLicenceInfo()
 		{
 			MySqlProductInfo product = new MySqlProductInfo();
-			Assert.Equal(new Size(96, 96), product.GetImage(ProductImage.Logo32x32, 2, 2).Size);
+			Assert.Equal(new Size(64, 64), product.GetImage(ProductImage.Logo32x32, 2, 2).Size);
 			Assert.NotNull(product.GetImage(ProductImage.Logo48x48, 1, 1));
 			Assert.Equal(new Size(16, 16), product.GetImage(ProductImage.About, 1, 1).Size);
 			Assert.NotNull(product.Icon);

@@ -21,7 +21,7 @@ namespace ProductInfo
 			}
 			if(image == ProductImage.Logo32x32)
 			{
-				return XamlImage.Load(AppResources.Logo,48,48,scaleX,scaleY);
+				return XamlImage.Load(AppResources.Logo,32,32,scaleX,scaleY);
 			}
 			if(image == ProductImage.About)
 			{
