@@ -20,7 +20,7 @@ internal sealed class StateHolder<T>
   public override bool Equals(object value)
   {
     StateHolder<T> other = value as StateHolder<T>;
-    if ((object) this != (object) other)
+    if (this != other)
       return other != null && EqualityComparer<T>.Default.Equals(state, other.state);
     return true;
   }
@@ -34,14 +34,7 @@ internal sealed class StateHolder<T>
   [DebuggerHidden]
   public override string ToString()
   {
-    IFormatProvider provider = null;
-    string format = "{{ State = {0} }}";
-    object[] args = new object[1];
-    int index = 0;
-    T value = state;
-    string str = value != null ? value.ToString() : (string) null;
-    args[index] = (object) str;
-    return string.Format(provider, format, args);
+    return string.Format("{{ State = {0} }}", state != null ? state.ToString() : null);
   }
 }
 }

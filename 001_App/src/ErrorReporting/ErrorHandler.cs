@@ -27,7 +27,7 @@ internal sealed class ErrorHandler : IErrorHandler
 
   public string GetCustomMessage(Exception exception)
   {
-    return (string) null;
+    return null;
   }
 
   public bool IsFatalException(object sender, Exception exception)
@@ -47,54 +47,53 @@ internal sealed class ErrorHandler : IErrorHandler
     ErrorHandler.AppendConnectionsInfo(builder);
   }
 
-  private static void AppendConnectionsInfo(StringBuilder c)
+  private static void AppendConnectionsInfo(StringBuilder builder)
   {
-    string str1 = Environment.NewLine + "=========================" + Environment.NewLine;
-    string str2 = str1 + " ";
-    c.AppendFormat((IFormatProvider) CultureInfo.InvariantCulture, "{0}Connections{1}", (object) str2, (object) str1);
+    string separator = Environment.NewLine + "=========================" + Environment.NewLine;
+    builder.AppendFormat(CultureInfo.InvariantCulture, "{0}Connections{1}", separator + " ", separator);
     IDataConnectionService connectionService = ServiceManager.TryGetService<IDataConnectionService>();
     if (connectionService == null)
     {
-      c.AppendLine("Connection service is not loaded");
+      builder.AppendLine("Connection service is not loaded");
     }
     else
     {
       IList<IDataConnection> dataConnections = connectionService.GetConnections();
       if (dataConnections.Count == 0)
       {
-        c.AppendLine("There are no connections in the service");
+        builder.AppendLine("There are no connections in the service");
       }
       else
       {
-        IDataConnection connection = (IDataConnection) null;
-        IConnectionStringFormatter connectionStringFormatter = (IConnectionStringFormatter) null;
+        IDataConnection connection = null;
+        IConnectionStringFormatter connectionStringFormatter = null;
         if (((IIocContainerBuilder) ServiceManager.Container).IsRegistered<IExplorerService>())
         {
           connection = ServiceManager.Container.Resolve<IExplorerService>(new object[0]).CurrentConnection;
         }
-        foreach (IDataConnection dataConnection in (IEnumerable<IDataConnection>) dataConnections)
+        foreach (IDataConnection dataConnection in dataConnections)
         {
           if (dataConnection == connection)
-            c.Append(" (current) - ");
+            builder.Append(" (current) - ");
           if (dataConnection.ConnectionSupport.IsOpen)
-            c.Append(" (open) -  ");
+            builder.Append(" (open) -  ");
           if (connectionStringFormatter == null)
             connectionStringFormatter = ServiceManager.GetContainer(dataConnection.Provider).Resolve<IConnectionStringFormatter>(new object[0]);
-          c.AppendFormat((IFormatProvider) CultureInfo.InvariantCulture, "'{0}'", (object) connectionStringFormatter.CutInsecureParameters(dataConnection.ConnectionSupport.ConnectionString));
+          builder.AppendFormat(CultureInfo.InvariantCulture, "'{0}'", connectionStringFormatter.CutInsecureParameters(dataConnection.ConnectionSupport.ConnectionString));
           if (dataConnection.ConnectionSupport.IsOpen)
           {
-            if (((IPropertyProvider) dataConnection.ConnectionSupport.ServerInformation).IsPropertySupported("ServerTypeName"))
+            if (dataConnection.ConnectionSupport.ServerInformation.IsPropertySupported("ServerTypeName"))
             {
               string serverType = (string) dataConnection.ConnectionSupport.ServerInformation.GetProperty("ServerTypeName", new object[0]);
               if (!string.IsNullOrEmpty(serverType))
-                c.AppendFormat((IFormatProvider) CultureInfo.InvariantCulture, ". Server type: {0}", (object) serverType);
+                builder.AppendFormat(CultureInfo.InvariantCulture, ". Server type: {0}", serverType);
             }
-            c.AppendFormat((IFormatProvider) CultureInfo.InvariantCulture, ". Server version: {0}", (object) dataConnection.ConnectionSupport.ServerVersion);
+            builder.AppendFormat(CultureInfo.InvariantCulture, ". Server version: {0}", dataConnection.ConnectionSupport.ServerVersion);
             string clientVersion = (string) dataConnection.ConnectionSupport.GetProperty("ClientVersion");
             if (!string.IsNullOrEmpty(clientVersion))
-              c.AppendFormat((IFormatProvider) CultureInfo.InvariantCulture, ". Client version: {0}", (object) clientVersion);
+              builder.AppendFormat(CultureInfo.InvariantCulture, ". Client version: {0}", clientVersion);
           }
-          c.Append(Environment.NewLine);
+          builder.Append(Environment.NewLine);
         }
       }
     }

@@ -8,7 +8,7 @@ namespace MySqlDataCompare {
 {
   public IEnumerable<Type> GetExports()
   {
-    return (IEnumerable<Type>) new Type[7]
+    return new Type[7]
     {
       Type.GetTypeFromHandle(TokenResolver.GetRuntimeType(33554444)),
       Type.GetTypeFromHandle(TokenResolver.GetRuntimeType(33554453)),

@@ -22,7 +22,7 @@ internal class GeneralOptionsControl : BaseOptionsControl
     this.InitializeControls();
     if (ServiceManager.Shell.IdeType != IdeType.Standalone)
       return;
-    ((Control) this.chkCheckUpdatesOnStartup).Visible = true;
+    this.chkCheckUpdatesOnStartup.Visible = true;
   }
 
   protected override void Dispose(bool disposing)
@@ -48,7 +48,7 @@ internal class GeneralOptionsControl : BaseOptionsControl
 
   public override void ApplyChanges()
   {
-    this.optionGroup.SetValue("CheckUpdatesOnStartup", (object) this.chkCheckUpdatesOnStartup.Checked);
+    this.optionGroup.SetValue("CheckUpdatesOnStartup", this.chkCheckUpdatesOnStartup.Checked);
     ServiceManager.Options.FinishEditGroup("Shell", true);
   }
 
@@ -65,31 +65,31 @@ internal class GeneralOptionsControl : BaseOptionsControl
     this.layoutPanel = new TableLayoutPanel();
     ((ISupportInitialize) this.chkCheckUpdatesOnStartup.Properties).BeginInit();
     this.layoutPanel.SuspendLayout();
-    ((Control) this).SuspendLayout();
-    ((Control) this.lbSettingsPan).Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
+    this.SuspendLayout();
+    this.lbSettingsPan.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
     this.lbSettingsPan.Appearance.Font = new Font("Tahoma", 8.25f, FontStyle.Bold, GraphicsUnit.Point, (byte) 204);
     this.lbSettingsPan.Appearance.Options.UseFont = true;
     this.lbSettingsPan.AutoSizeMode = LabelAutoSizeMode.Vertical;
     this.lbSettingsPan.LineLocation = LineLocation.Bottom;
     this.lbSettingsPan.LineVisible = true;
-    ((Control) this.lbSettingsPan).Location = new Point(0, 0);
-    ((Control) this.lbSettingsPan).Margin = new Padding(0, 0, 0, 8);
-    ((Control) this.lbSettingsPan).Name = "lbSettingsPan";
-    ((Control) this.lbSettingsPan).Size = new Size(408, 13);
-    ((Control) this.lbSettingsPan).TabIndex = 0;
-    ((Control) this.lbSettingsPan).Text = "Application";
-    ((Control) this.chkCheckUpdatesOnStartup).Location = new Point(8, 21);
-    ((Control) this.chkCheckUpdatesOnStartup).Margin = new Padding(8, 0, 0, 8);
-    ((Control) this.chkCheckUpdatesOnStartup).Name = "chkCheckUpdatesOnStartup";
+    this.lbSettingsPan.Location = new Point(0, 0);
+    this.lbSettingsPan.Margin = new Padding(0, 0, 0, 8);
+    this.lbSettingsPan.Name = "lbSettingsPan";
+    this.lbSettingsPan.Size = new Size(408, 13);
+    this.lbSettingsPan.TabIndex = 0;
+    this.lbSettingsPan.Text = "Application";
+    this.chkCheckUpdatesOnStartup.Location = new Point(8, 21);
+    this.chkCheckUpdatesOnStartup.Margin = new Padding(8, 0, 0, 8);
+    this.chkCheckUpdatesOnStartup.Name = "chkCheckUpdatesOnStartup";
     this.chkCheckUpdatesOnStartup.Properties.AutoWidth = true;
     this.chkCheckUpdatesOnStartup.Properties.Caption = "&Check for updates at startup once a week";
-    ((Control) this.chkCheckUpdatesOnStartup).Size = new Size(209, 19);
-    ((Control) this.chkCheckUpdatesOnStartup).TabIndex = 1;
-    ((Control) this.chkCheckUpdatesOnStartup).Visible = false;
+    this.chkCheckUpdatesOnStartup.Size = new Size(209, 19);
+    this.chkCheckUpdatesOnStartup.TabIndex = 1;
+    this.chkCheckUpdatesOnStartup.Visible = false;
     this.layoutPanel.ColumnCount = 1;
     this.layoutPanel.ColumnStyles.Add(new ColumnStyle());
-    this.layoutPanel.Controls.Add((Control) this.lbSettingsPan, 0, 0);
-    this.layoutPanel.Controls.Add((Control) this.chkCheckUpdatesOnStartup, 0, 1);
+    this.layoutPanel.Controls.Add(this.lbSettingsPan, 0, 0);
+    this.layoutPanel.Controls.Add(this.chkCheckUpdatesOnStartup, 0, 1);
     this.layoutPanel.Dock = DockStyle.Fill;
     this.layoutPanel.Location = new Point(0, 0);
     this.layoutPanel.Name = "layoutPanel";
@@ -102,17 +102,17 @@ internal class GeneralOptionsControl : BaseOptionsControl
     this.layoutPanel.RowStyles.Add(new RowStyle(SizeType.Percent, 100f));
     this.layoutPanel.Size = new Size(408, 292);
     this.layoutPanel.TabIndex = 0;
-    ((Control) this).Controls.Add((Control) this.layoutPanel);
-    ((Control) this).Name = "EnvGeneralOptions";
+    this.Controls.Add(this.layoutPanel);
+    this.Name = "EnvGeneralOptions";
     ((ISupportInitialize) this.chkCheckUpdatesOnStartup.Properties).EndInit();
     this.layoutPanel.ResumeLayout(false);
     this.layoutPanel.PerformLayout();
-    ((Control) this).ResumeLayout(false);
+    this.ResumeLayout(false);
   }
 
   private void InitializeControls()
   {
-    ((Control) this.lbSettingsPan).Text = CommonServicesRes.EnvGeneralOptions_lbSettingsPan_Text;
+    this.lbSettingsPan.Text = CommonServicesRes.EnvGeneralOptions_lbSettingsPan_Text;
     this.chkCheckUpdatesOnStartup.Properties.Caption = CommonServicesRes.EnvGeneralOptions_chkCheckUpdatesOnStartup_Properties_Caption;
   }
 }
